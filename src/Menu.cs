@@ -30,6 +30,7 @@ public class Menu : MonoBehaviour
         else
         {
             _volume.volume = PlayerPrefs.GetFloat("sound");
+            this._sound.transform.GetChild(1).GetComponent<UnityEngine.UI.Slider>().value = PlayerPrefs.GetFloat("sound");
         }
 
         this._normal.SetActive(false);
