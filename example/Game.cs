@@ -140,7 +140,6 @@ public static class Game
             GameObject panel = Make("Victory", canvas);
             Make("Title", panel);
             Make("Time", panel).AddComponent<Text>();
-            // Solved at 0 about Y, or at 180 where it stands.
             for (int i = 1; i <= 2; i++)
             {
                 GameObject piece = Make("Piece" + i, null, new Vector3(3 * i - 4.5f, 0, 0));

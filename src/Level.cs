@@ -81,7 +81,7 @@ public class Level : MonoBehaviour
 
             Debug.Log("angle : " + this._angle + "; angleAlt : " + this._angleAlt + "; dist : " + this._dist);
 
-            if ((this._angle >= -this.toleranceRot && this._angle <= this.toleranceRot) || ((this._angleAlt >= -this.toleranceRot && this._angleAlt <= this.toleranceRot) && (this._dist >= -this.tolerancePos && this._dist <= this.tolerancePos)))
+            if (((this._angle >= -this.toleranceRot && this._angle <= this.toleranceRot) || (this._angleAlt >= -this.toleranceRot && this._angleAlt <= this.toleranceRot)) && (this._dist >= -this.tolerancePos && this._dist <= this.tolerancePos))
             {
                 this.figureValid = 1;
             }

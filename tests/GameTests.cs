@@ -96,8 +96,11 @@ public class GameTests
         Axis("move 10 10 10 LeftShift");
         Assert.Equal(1.5f, Piece(2).position.x);
         Play("click ReturnMenu, click Test, wait 1, move 5 0 12, " + Open);
+        Axis("move 15 0 10");
         Axis("move 10 10 10 LeftShift");
         Assert.True(Piece(2).position.x > 2 && Piece(2).position.y > 0.5f);
+        Play(Solve);
+        Assert.Null(GameObject.Find("Victory/Time"));
     }
 
     [Fact]
