@@ -11,7 +11,7 @@ public class SelectionLevel : MonoBehaviour
 
     private Transform _select;
     private Collider[] _levels;
-    private RaycastHit _ray;
+    private RaycastHit _hit;
 
     private GameObject _camera;
 
@@ -79,7 +79,7 @@ public class SelectionLevel : MonoBehaviour
             }
         }
 
-        this._ray = new RaycastHit();
+        this._hit = new RaycastHit();
     }
 
     // Update is called once per frame
@@ -96,9 +96,9 @@ public class SelectionLevel : MonoBehaviour
             }
         }
 
-        if (Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 0)), out this._ray) && this._ray.transform.tag == "Level" && this._ray.transform.GetComponent<Renderer>().material.name == "CubeLevelValid (Instance)")
+        if (Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 0)), out this._hit) && this._hit.transform.tag == "Level" && this._hit.transform.GetComponent<Renderer>().material.name == "CubeLevelValid (Instance)")
         {
-            Application.LoadLevel(this._ray.transform.name);
+            Application.LoadLevel(this._hit.transform.name);
         }
 
         if (Input.GetKeyDown(KeyCode.Escape))
