@@ -11,7 +11,7 @@ public class Menu : MonoBehaviour
     private GameObject _teapot;
 
     private float _soundValue;
-    private AudioSource _volume;
+    private AudioSource _audio;
 
 	// Use this for initialization
 	void Start ()
@@ -21,7 +21,7 @@ public class Menu : MonoBehaviour
         this._test = GameObject.Find("Canvas/Menu/ButtonTest");
         this._sound = GameObject.Find("Canvas/Menu/Options");
 
-        this._volume = GameObject.Find("Main Camera").GetComponent<AudioSource>();
+        this._audio = GameObject.Find("Main Camera").GetComponent<AudioSource>();
 
         if (!PlayerPrefs.HasKey("sound"))
         {
@@ -29,7 +29,7 @@ public class Menu : MonoBehaviour
         }
         else
         {
-            _volume.volume = PlayerPrefs.GetFloat("sound");
+            _audio.volume = PlayerPrefs.GetFloat("sound");
             this._sound.transform.GetChild(1).GetComponent<UnityEngine.UI.Slider>().value = PlayerPrefs.GetFloat("sound");
         }
 
@@ -45,9 +45,9 @@ public class Menu : MonoBehaviour
     {
         this._teapot.transform.Rotate(Time.deltaTime*this.speed, Time.deltaTime * this.speed, Time.deltaTime * this.speed, Space.World);
 
-        _volume.volume = _sound.transform.GetChild(1).GetComponent<UnityEngine.UI.Slider>().value;
+        _audio.volume = _sound.transform.GetChild(1).GetComponent<UnityEngine.UI.Slider>().value;
 
-        PlayerPrefs.SetFloat("sound", _volume.volume);
+        PlayerPrefs.SetFloat("sound", _audio.volume);
     }
 
     public void Play()
